@@ -316,12 +316,12 @@ namespace TorriDor.Modules.DigitalOrdering
                             return _asapTime;
                         }
                         // If closing time comes before now plus preparation plus input delay, the
-                        // order moves to the next working day. Note that the From hours used are
-                        // taken from today's WorkingDay entry, not from the target day's entry.
+                        // order moves to the opening time of the next working day.
                         if (day.To(CurrentZone) < TimeSpan.FromMinutes(executorTime + UserInputDelayTimeMinutes) + now.TimeOfDay)
                         {
                             var date = GetNearestDayFromSelectedDay(today);
-                            _asapTime = date.AddHours(day.From(CurrentZone).Hours).AddMinutes(day.From(CurrentZone).Minutes + executorTime);
+                            var nextDay = CurrentZone.WorkingDays.First(arg => arg.Day == date.DayOfWeek);
+                            _asapTime = date.AddHours(nextDay.From(CurrentZone).Hours).AddMinutes(nextDay.From(CurrentZone).Minutes + executorTime);
                             return _asapTime;
                         }
 
@@ -431,10 +431,7 @@ namespace TorriDor.Modules.DigitalOrdering
                 
                 foreach (var priceArray in taxedArrayPrices)
                 {
-                    // This compares against the raw Tax of the group's first item, not its
-                    // effective rate. Zero-rate items therefore never join a group keyed by the
-                    // zone rate, and they start new groups.
-                    if (priceArray[0].Position.Tax == taxPace)
+                    if ((priceArray[0].Position.Tax == decimal.Zero ? CurrentZone.Tax : priceArray[0].Position.Tax) == taxPace)
                     {
                         priceArray.Add(item); 
                         foundTax = true;
@@ -543,12 +540,20 @@ namespace TorriDor.Modules.DigitalOrdering
         }
 
         /// <summary>
-        /// Only eat-in and take-out orders are validated and stored. For delivery, or when the
-        /// chosen day is not a working day, it returns false and no popup is shown, so Pay stops
-        /// silently.
+        /// A delivery order keeps the chosen slot. Eat-in and take-out orders are validated and
+        /// stored. When the chosen day is not a working day, it returns false and no popup is
+        /// shown, so Pay stops silently.
         /// </summary>
         public bool SetTime(DateTime selectedTime)
         {
+            if (Process.Type == DOProcess.Types.Delivery)
+            {
+                CompleteOrderType = CompleteOrderTypes.Custom;
+                OrderTimeFrom = OrderDate.Date.Add(selectedTime.TimeOfDay);
+                OrderTimeTo = OrderTimeFrom.AddMinutes(CurrentZone.TimePickerInterval);
+                return true;
+            }
+
             var time = selectedTime;
             if (CompleteOrderType == CompleteOrderTypes.Asap || selectedTime == default(DateTime))
                 time = AsapTime;
@@ -608,9 +613,7 @@ namespace TorriDor.Modules.DigitalOrdering
             {
                 if (LpBackend.PresentIdThatWeWantToGetInDigitalOrder > 0)
                 {
-                    // The trailing && false makes this lookup always return null, so only the "do
-                    // not have gift" event is ever logged.
-                    var gift = GetCartItemsList().FirstOrDefault(arg => arg.Id == LpBackend.PresentIdThatWeWantToGetInDigitalOrder && false);
+                    var gift = GetCartItemsList().FirstOrDefault(arg => arg.Id == LpBackend.PresentIdThatWeWantToGetInDigitalOrder);
                     if (gift != null)
                     {
                         LpBackend.Instance.Analytics.CUSTOM_EVENT("[DO] WE_HAVE_GIFT_IN_FINAL_ORDER", new AnalyticsOption(AnalyticsOption.CardId, LpBackend.PresentIdThatWeWantToGetInDigitalOrder));
