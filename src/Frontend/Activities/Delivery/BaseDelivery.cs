@@ -5,7 +5,6 @@ using Android.Widget;
 using BackendLibrary;
 using BackendLibrary.Utils.i18n;
 using Android.Support.V4.App;
-using Android.Util;
 using Android.Views;
 using Frontend.Helpers;
 

@@ -142,6 +142,8 @@ namespace Frontend.Activities.Delivery
 			rootView.SetTag(Resource.Id.tag_checkbox, checkBox);
 			rootView.SetTag(Resource.Id.tag_label, countLabel);
 			rootView.SetTag(Resource.Id.tag_layout, addedButtonsLayout);
+			rootView.Click -= CardViewOnClick;
+			rootView.Click += CardViewOnClick;
 		}
 
 		private void CardViewOnClick(object sender, EventArgs eventArgs)

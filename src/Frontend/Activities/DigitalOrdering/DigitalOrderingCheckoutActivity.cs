@@ -59,7 +59,7 @@ namespace Frontend.Activities.DigitalOrdering
             address.Text = _order.Address;
             var address2Layout = root.FindViewById<TextInputLayout>(Resource.Id.digital_ordering_checkout_address2_layout);
             _address2 = root.FindViewById<TextView>(Resource.Id.digital_ordering_checkout_address2);
-            if (_order.Process.Type == ProcessType.Delivery)
+            if (_order.Process.Type == DOProcess.Types.Delivery)
             {
                 _address2.Hint = I18N.DO_ADDRESS_DETAILS;
             }
@@ -68,7 +68,7 @@ namespace Frontend.Activities.DigitalOrdering
                 address2Layout.Visibility = ViewStates.Gone;
             }
             var timeHeader = root.FindViewById<TextView>(Resource.Id.digital_ordering_checkout_time_header);
-            timeHeader.Text = _order.Process.Type == ProcessType.Delivery ? I18N.CHECKOUT_DELIVERY_TIME : I18N.CHECKOUT_PICKUP_TIME;
+            timeHeader.Text = _order.Process.Type == DOProcess.Types.Delivery ? I18N.CHECKOUT_DELIVERY_TIME : I18N.CHECKOUT_PICKUP_TIME;
             // The timer ticks once a minute to refresh the "as soon as possible" time. It is
             // started only on the pickup path, in InitIntervalChooser.
             _timer = new Timer(60 * 1000.0);
@@ -96,15 +96,15 @@ namespace Frontend.Activities.DigitalOrdering
         }
 
         /// <summary>
-        /// Time of day passed to Pay. It starts at zero and is later set from the ASAP time or from
-        /// the picker.
+        /// Time of day passed to Pay. It starts at zero and is later set from the ASAP time, from
+        /// the picker or from the delivery slot.
         /// </summary>
         private TimeSpan _currentSelectedOrderTime = TimeSpan.Zero;
 
         private void InitTimePicker()
         {
             _timer.Elapsed += TimerOnElapsed;
-            if (_order.Process.Type == ProcessType.Delivery)
+            if (_order.Process.Type == DOProcess.Types.Delivery)
             {
                 string preSelectedTime;
                 var timings = _order.GetTimeControlValues(_dateSpinner.SelectedItem.ToString(), out preSelectedTime);
@@ -116,6 +116,13 @@ namespace Frontend.Activities.DigitalOrdering
                     DefaultTextColor = new Color(ContextCompat.GetColor(this, Resource.Color.dark_gray))
                 };
                 _timeSpinner.Adapter = timesAdapter;
+                _dateSpinner.ItemSelected += (sender, args) =>
+                {
+                    _timeSpinner.Adapter = new LeftPaddingSpinnerAdapter(this, _order.GetTimeControlValues(_dateSpinner.SelectedItem.ToString(), out _))
+                    {
+                        DefaultTextColor = timesAdapter.DefaultTextColor
+                    };
+                };
             }
             else
             {
@@ -239,9 +246,10 @@ namespace Frontend.Activities.DigitalOrdering
             _timer.Stop();
             var date = _dateSpinner.SelectedItem.ToString();
             object time = null;
-            if (_order.Process.Type == ProcessType.Delivery)
+            if (_order.Process.Type == DOProcess.Types.Delivery)
             {
                  time = _timeSpinner.SelectedItem;
+                 _currentSelectedOrderTime = DateTime.Parse(time.ToString().Split(" - ")[0], System.Globalization.CultureInfo.InvariantCulture).TimeOfDay;
             }
             // default(DateTime) plus the time span gives year 1 with that time of day, so only the
             // time part carries meaning here. An empty second address line is sent as null.

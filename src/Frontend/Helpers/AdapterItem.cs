@@ -1,0 +1,14 @@
+using BackendLibrary.UserInterface;
+
+namespace Frontend.Helpers
+{
+	public class AdapterItem
+	{
+		public AdapterItem(IMainScreenElement element)
+		{
+			Element = element;
+		}
+
+		public IMainScreenElement Element { get; }
+	}
+}
