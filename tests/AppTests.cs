@@ -112,6 +112,15 @@ namespace Tests
         }
 
         [Fact]
+        public void TheTimerRefreshesTheAsapTime()
+        {
+            var s = Run(ToCheckout + "wait 61\n");
+            var asap = s[6].Split("interval_chooser ")[1].Split(" {")[0];
+            Has(s[7], "interval_chooser \"As soon as possible (12:");
+            Assert.DoesNotContain(asap, s[7]);
+        }
+
+        [Fact]
         public void DeliveryCheckoutListsTheChosenDatesSlotsAndKeepsTheSlot()
         {
             var s = Run(ToCheckout + "select digital_ordering_checkout_date_spinner 1\nselect digital_ordering_checkout_time_spinner 3\n"
