@@ -29,7 +29,7 @@ namespace Tests
             var days = string.Join(",", Enum.GetNames<DayOfWeek>().Select(day => $$"""{"day":"{{day}}","from":"09:00:00","to":"21:00:00"}"""));
             var zone = $$""" "workingDays":[{{days}}],"tips":[0,5,10],"defaultTip":5,"tax":10,"minimalOrderSum":{{minimalSum}},"timePickerInterval":30,"defaultExecutionTime":15,"paymentTypes":["Cash","Card"]""";
             return $$"""
-                {"profile":{"points":{{points}},"features":[{{(delivery ? "\"delivery\"" : "")}}],"utcOffsetMinutes":{{(int) (720 - DateTime.UtcNow.TimeOfDay.TotalMinutes)}},
+                {"profile":{"points":{{points}},"features":[{{(delivery ? "\"delivery\"" : "")}}],"utcOffsetMinutes":{{(int) Math.Ceiling(720 - DateTime.UtcNow.TimeOfDay.TotalMinutes)}},
                   "choice":{{(pickup ? "{\"processId\":1,\"outletId\":10}" : "{\"processId\":2,\"address\":\"5 Oak Road\",\"districtId\":20}")}} },
                  "menu":{"header":"Our menu","icon":"Instruments","categories":[{"id":1,"name":"Pizza","items":[
                    {"id":101,"name":"Margherita","price":8,"tax":0,"priceVisible":true,"image":"m.png"},
@@ -95,7 +95,8 @@ namespace Tests
         public void PickupCheckoutMovesTheTipChecksTheTimeAndPaysCash()
         {
             var s = Run(ToCheckout + "tap checkout_tip_plus\ntap checkout_tip_plus\ntap checkout_tip_minus\ntap checkout_tip_minus\ntap checkout_tip_minus\n"
-                + Later + "time 23:30\nok\ntap digital_ordering_checkout_time_spinner_input\ntime 20:00\ntype form_field_answer 555\ntap checkout_pay\n");
+                + Later + "time 23:30\nok\ntap digital_ordering_checkout_time_spinner_input\ntime 20:00\n"
+                + "tap digital_ordering_checkout_time_spinner_input\ntime 23:30\nok\ntype form_field_answer 555\ntap checkout_pay\n");
             Has(s[0], "icon \"8\" [disabled]\nTextView delivery_cart_bar_price \"0.00\" [disabled]");
             Assert.StartsWith("CategoryActivity", s[2]);
             Has(s[3], "delivery_cart_bar_price \"10.00\"\n");
@@ -107,7 +108,7 @@ namespace Tests
             Has(s[13], "date_spinner", "-- dialog time picker 12:");
             Has(s[14], "and 21:00.\" button \"OK\"");
             Has(s[17], "time_spinner_input \"20:00\"");
-            Has(s[19], "-- dialog \"Order POS-1: Accepted\\nThank you! Your order is accepted.\"", "delivery_cart_bar_price \"0.00\" [disabled]");
+            Has(s[22], "-- dialog \"Order POS-1: Accepted\\nThank you! Your order is accepted.\"", "delivery_cart_bar_price \"0.00\" [disabled]");
             Assert.Equal(70, Engine.Instance.Model.GetPointsAmount());
         }
 
@@ -138,7 +139,7 @@ namespace Tests
         [InlineData(50, 100, "555", "", "The minimum order is 50.00.")]
         [InlineData(5, 10, "555", "", "You don't have enough points for this order.")]
         [InlineData(5, 100, "", "", "Please fill in all required fields.")]
-        [InlineData(5, 100, "555", Later + "time 23:30\nok\n", "and 21:00.")]
+        [InlineData(5, 100, "555", "select digital_ordering_checkout_interval_chooser 1\nselect digital_ordering_checkout_date_spinner 1\ntap digital_ordering_checkout_time_spinner_input\ntime 10:00\nselect digital_ordering_checkout_date_spinner 0\n", "and 21:00.")]
         public void RefusalsSayWhyAndPayNothing(int minimalSum, int points, string phone, string choice, string message)
         {
             var s = Run(ToCheckout + choice + "type form_field_answer " + phone + "\ntap checkout_pay\n", Data(minimalSum: minimalSum, points: points))[^1];

@@ -22,7 +22,7 @@ namespace Tests
         {
             BackendSettings.StorageFolder = Path.Combine(Path.GetTempPath(), "torridor-tests-" + Guid.NewGuid());
             Engine.Instance.Model.Choice = null;
-            Engine.Instance.Model.UtcOffsetMinutes = (int) (12 * 60 - DateTime.UtcNow.TimeOfDay.TotalMinutes);
+            Engine.Instance.Model.UtcOffsetMinutes = (int) Math.Ceiling(12 * 60 - DateTime.UtcNow.TimeOfDay.TotalMinutes);
             _now = LpDateTime.PartnerNow;
         }
 
@@ -133,6 +133,9 @@ namespace Tests
 
             var dayOff = Pickup(Zone(new DOOutlet(), Day(Today(1), 9, 17)));
             Assert.Equal(_now.Date.AddDays(1).AddHours(9.25), dayOff.AsapTime);
+
+            var twoDays = Pickup(Zone(new DOOutlet(), Day(Today(3), 9, 17), Day(Today(6), 9, 17)));
+            Assert.Equal(_now.Date.AddDays(3).AddHours(9.25), twoDays.AsapTime);
         }
 
         [Fact]

@@ -67,9 +67,10 @@ namespace Frontend.Activities.Delivery
 			var text = viewHolder.FindViewById<TextView>(Resource.Id.module_button_text_button_text);
 			var button = viewHolder.FindViewById(Resource.Id.module_button_text_button_root);
 			text.Text = buttonTextElement.Text;
-			// Removing before adding keeps a recycled holder at exactly one handler instead of one
-			// more on each bind.
-			button.Click -= buttonTextElement.Action;
+			// The action bound last is kept in the tag and removed first, so a recycled holder
+			// runs only the action of the element bound now.
+			button.Click -= button.GetTag(Resource.Id.tag_key) as EventHandler;
+			button.SetTag(Resource.Id.tag_key, buttonTextElement.Action);
 			button.Click += buttonTextElement.Action;
 		}
 

@@ -213,11 +213,10 @@ namespace Frontend.Activities.DigitalOrdering
                     // The date from the spinner is applied before the time, so the time is set
                     // against the selected date.
                     _order.SetDate(date);
-                    // This is stored even when SetTime returns false. Only the visible text stays
-                    // at the old value in that case.
-                    _currentSelectedOrderTime = eventArgs.TimeSpanSet;
+                    // A time that SetTime rejects is neither shown nor kept for Pay.
                     if (_order.SetTime(eventArgs.TimeSpanSet))
                     {
+                        _currentSelectedOrderTime = eventArgs.TimeSpanSet;
                         _timeInput.Text = LpDateTime.TimeToStringCurrentFormat(eventArgs.TimeSpanSet);
                     }
                 };

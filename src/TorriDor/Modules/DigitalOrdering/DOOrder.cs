@@ -336,7 +336,7 @@ namespace TorriDor.Modules.DigitalOrdering
         }
 
         /// <summary>
-        /// Walks forward one weekday at a time, for at most WorkingDays.Count steps, until it finds
+        /// Walks forward one weekday at a time, for at most a week, until it finds
         /// a weekday that has a WorkingDay entry. It returns midnight of that date. If no match is
         /// found, the input is returned unchanged, including its time of day.
         /// </summary>
@@ -344,7 +344,7 @@ namespace TorriDor.Modules.DigitalOrdering
         {
             var selectedDayInt = (int) selected.DayOfWeek;
             var day = selected.Day;
-            for (var i = 0; i < CurrentZone.WorkingDays.Count; i++)
+            for (var i = 0; i < 7; i++)
             {
                 selectedDayInt = (selectedDayInt + 1) % 7; //getting next day every iteration
                 day++;
