@@ -49,7 +49,7 @@ namespace Frontend.Activities.Delivery
 
 		public override void OnClick(View v)
 		{
-			if (v.Id == (int) Resource.Id.syvetor_module_card_root)
+			if (v.Id == Resource.Id.syvetor_module_card_root)
 			{
 				// The tag holds a boxed id. It is turned into a string and parsed, so the code
 				// does not depend on the exact boxed type.

@@ -45,24 +45,23 @@ namespace Frontend.Activities.Delivery
 		public override void ProceedWithSimpleCardElement(AdapterViewHolder viewHolder, IMainScreenElement element)
 		{
 			var rootView = viewHolder.FindViewById<View>(Resource.Id.syvetor_module_card_root);
-			var menuCategory = element as MenuCard;
-			PopulateCardContent(viewHolder, menuCategory, SectionRowWidth, CardImageHeight);
-			rootView.SetTag(Resource.Id.tag_key, menuCategory.Id);
+			var menuCard = element as MenuCard;
+			PopulateCardContent(viewHolder, menuCard, SectionRowWidth, CardImageHeight);
+			rootView.SetTag(Resource.Id.tag_key, menuCard.Id);
 			rootView.SetOnClickListener(this);
 		}
 
 		public override void ProceedWithDeliveryCardImageElement(AdapterViewHolder viewHolder, IMainScreenElement element)
 		{
 			var rootView = viewHolder.FindViewById<View>(Resource.Id.syvetor_module_card_root);
-			var menuCategory = element as MenuCard;
-			PopulateMenuCardContent(viewHolder, menuCategory, SectionRowWidth, CardImageHeight);
-			rootView.SetTag(Resource.Id.tag_key, menuCategory.Id);
+			var menuCard = element as MenuCard;
+			PopulateMenuCardContent(viewHolder, menuCard, SectionRowWidth, CardImageHeight);
+			rootView.SetTag(Resource.Id.tag_key, menuCard.Id);
 			rootView.SetOnClickListener(this);
 		}
 
 		public override void ProceedWithButtonTextElement(AdapterViewHolder viewHolder, IMainScreenElement element)
 		{
-			var rootView = viewHolder.FindViewById<View>(Resource.Id.syvetor_module_card_root);
 			var buttonTextElement = element as ButtonTextElement;
 			var text = viewHolder.FindViewById<TextView>(Resource.Id.module_button_text_button_text);
 			var button = viewHolder.FindViewById(Resource.Id.module_button_text_button_root);
@@ -122,8 +121,8 @@ namespace Frontend.Activities.Delivery
 			checkBox.SetTag(Resource.Id.tag_label, countLabel);
 			// The handlers are method groups, so the same delegate is removed and re-added. This
 			// makes repeated binds idempotent.
-			checkBox.Click -= CheckboxOnCheckedChange;
-			checkBox.Click += CheckboxOnCheckedChange;
+			checkBox.Click -= CheckboxOnClick;
+			checkBox.Click += CheckboxOnClick;
 			
 			//for minusBtn
 			minusBtn.SetTag(Resource.Id.tag_key, menuItem.Id);
@@ -194,8 +193,7 @@ namespace Frontend.Activities.Delivery
 				checkBox.Checked = false;
 				LpBackend.Instance.ApplyItemCountToCart(menuItem.Id, 0);
 			}
-			else 
-			if (Convert.ToInt32(label.Text) > 1)
+			else if (Convert.ToInt32(label.Text) > 1)
 			{
 				label.Text = (Convert.ToInt32(label.Text) - 1).ToString();
 				LpBackend.Instance.ApplyItemCountToCart(menuItem.Id, Convert.ToInt32(label.Text));	
@@ -215,7 +213,7 @@ namespace Frontend.Activities.Delivery
 			}
 		}
 
-		private void CheckboxOnCheckedChange(object sender, EventArgs checkedChangeEventArgs)
+		private void CheckboxOnClick(object sender, EventArgs eventArgs)
 		{
 			int menuItemId = (int) (sender as View).GetTag(Resource.Id.tag_key);
 			var menuItem = LpBackend.Instance.GetMenuItem(menuItemId);
@@ -249,7 +247,7 @@ namespace Frontend.Activities.Delivery
 
 		public override void OnClick(View v)
 		{
-			if (v.Id == (int) Resource.Id.syvetor_module_card_root)
+			if (v.Id == Resource.Id.syvetor_module_card_root)
 			{
 				LpBackend.Instance.OnClickedMenuItemOnDeliveryCategoryScreen(Convert.ToInt32(v.GetTag(Resource.Id.tag_key).ToString()));
 			}
