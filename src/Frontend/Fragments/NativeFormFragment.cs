@@ -14,7 +14,7 @@ namespace Frontend.Fragments
     {
         public enum Type
         {
-            DigigitalOrdering
+            DigitalOrdering
         }
 
         private readonly List<IFormProxy> _answers = new List<IFormProxy>();
@@ -28,7 +28,7 @@ namespace Frontend.Fragments
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             var root = new LinearLayout(Activity);
-            var form = _type == Type.DigigitalOrdering ? LpBackend.Instance.DOEngine.CurrentOrder.Form : null;
+            var form = _type == Type.DigitalOrdering ? LpBackend.Instance.DOEngine.CurrentOrder.Form : null;
             foreach (var field in form?.Fields ?? Enumerable.Empty<FormField>())
             {
                 var answer = (EditText) inflater.Inflate(Resource.Layout.form_field, root, false);

@@ -79,12 +79,12 @@ namespace Frontend.Activities.DigitalOrdering
             _pickersContainer = root.FindViewById(Resource.Id.digital_ordering_checkout_pickers_container);
             // The date spinner must get its adapter first. InitTimePicker reads its selected item
             // to look up delivery timings.
-            InitDatePicke();
+            InitDatePicker();
             InitTimePicker();
             container.AddView(root);
         }
 
-        private void InitDatePicke()
+        private void InitDatePicker()
         {
             string preSelectedDate;
             var dates = _order.GetDateControlValues(out preSelectedDate).Select(dictItem => dictItem.Key).ToList();
@@ -168,7 +168,7 @@ namespace Frontend.Activities.DigitalOrdering
             _timer.Start();
         }
 
-        private void TimerOnElapsed(object sender1, ElapsedEventArgs elapsedEventArgs)
+        private void TimerOnElapsed(object sender, ElapsedEventArgs elapsedEventArgs)
         {
             // System.Timers.Timer raises Elapsed on a thread-pool thread, so views and adapters
             // are only touched on the UI thread.
@@ -205,8 +205,8 @@ namespace Frontend.Activities.DigitalOrdering
                 }
                 var currentTime = _order.AsapTime.TimeOfDay;
                 // The picker always opens at the current ASAP time, not at the last time picked.
-                var timePicker = AdvancedTimePickerFragment.NewInstance(Convert.ToInt32(currentTime.Hours),
-                    Convert.ToInt32(currentTime.Minutes), LpDateTime.IsAmPm);
+                var timePicker = AdvancedTimePickerFragment.NewInstance(currentTime.Hours,
+                    currentTime.Minutes, LpDateTime.IsAmPm);
                 timePicker.ValueSet += (o, eventArgs) =>
                 {
                     string date = _dateSpinner.SelectedItem.ToString();
@@ -235,7 +235,7 @@ namespace Frontend.Activities.DigitalOrdering
 
         public override void SetupPostPaymentViews(ViewGroup container)
         {
-            _formFragment = NativeFormFragment.NewInstance(NativeFormFragment.Type.DigigitalOrdering, WhenShow.Default);
+            _formFragment = NativeFormFragment.NewInstance(NativeFormFragment.Type.DigitalOrdering, WhenShow.Default);
             SupportFragmentManager.BeginTransaction().Add(container.Id, _formFragment).Commit();
         }
 
