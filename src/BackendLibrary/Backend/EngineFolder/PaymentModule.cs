@@ -42,7 +42,7 @@ namespace BackendLibrary.Backend.EngineFolder
             if (response == null || !response.Success)
             {
                 LpBackend.Instance.Frontend.HideLoadingIndicator();
-                LpBackend.Instance.Frontend.ShowPopup(response?.Message ?? I18N.SORRY_FUNCTION_UNVAILABLE);
+                LpBackend.Instance.Frontend.ShowPopup(response?.Message ?? I18N.SORRY_FUNCTION_UNAVAILABLE);
                 return;
             }
 

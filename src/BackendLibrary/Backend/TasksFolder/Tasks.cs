@@ -41,16 +41,16 @@ namespace BackendLibrary.Backend.TasksFolder
         }
     }
 
-    public class SumbitFormTask
+    public class SubmitFormTask
     {
         private readonly Form _form;
 
-        public SumbitFormTask(Form form)
+        public SubmitFormTask(Form form)
         {
             _form = form;
         }
 
-        public Task<SubmitFormResponse> SumbitForm()
+        public Task<SubmitFormResponse> SubmitForm()
         {
             return ServerApi.Post<SubmitFormResponse>("form", new { Fields = _form.Fields.Select(arg => new { arg.Id, Answer = arg.EnteredAnswer }) });
         }

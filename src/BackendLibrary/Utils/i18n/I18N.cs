@@ -24,7 +24,7 @@ namespace BackendLibrary.Utils.i18n
         public const string CHECKOUT_PICKUP_TIME = "Pickup time";
         public const string ORDERING_TIME_LATER = "Later";
         public const string ORDERING_NOT_ENOUGH_POINTS = "You don't have enough points for this order.";
-        public const string SORRY_FUNCTION_UNVAILABLE = "Sorry, this function is unavailable now. Please try again later.";
+        public const string SORRY_FUNCTION_UNAVAILABLE = "Sorry, this function is unavailable now. Please try again later.";
         public const string PERSONAL_INFO_SCREEN_ENTER_CORRECT_INFO = "Please fill in all required fields.";
         public const string DO_CANNOT_CREATE_ORDER_INTEGRATION_ERROR = "Your order was paid but could not be confirmed. Please contact the restaurant.";
 
@@ -38,7 +38,7 @@ namespace BackendLibrary.Utils.i18n
             return "Please choose a time between " + from.TimeToStringCurrentFormat() + " and " + to.TimeToStringCurrentFormat() + ".";
         }
 
-        public static string DELIVERY_UNVAILABLE_MINIMAL_ORDER(string minimalSum)
+        public static string DELIVERY_UNAVAILABLE_MINIMAL_ORDER(string minimalSum)
         {
             return "The minimum order is " + minimalSum + ".";
         }

@@ -203,11 +203,11 @@ namespace TorriDor.Modules.DigitalOrdering
             var selectedDate = dateInfo[key];
             var selectedDay = CurrentZone.WorkingDays.FirstOrDefault(arg => arg.Day == selectedDate.DayOfWeek);
 
-            List<TimeSpan> intervalEnds = new List<TimeSpan>();
+            List<TimeSpan> intervalStarts = new List<TimeSpan>();
             var t = selectedDay.From(CurrentZone);
             while (t < selectedDay.To(CurrentZone).Subtract(TimeSpan.FromMinutes(CurrentZone.TimePickerInterval)))
             {
-                intervalEnds.Add(t);
+                intervalStarts.Add(t);
                 t = t.Add(TimeSpan.FromMinutes(CurrentZone.TimePickerInterval));
             }
 
@@ -216,22 +216,22 @@ namespace TorriDor.Modules.DigitalOrdering
             if (LpDateTime.PartnerNow.Day == selectedDate.Day)
             {
                 var currentTime = LpDateTime.PartnerNow.TimeOfDay;
-                foreach (var intervalEnd in intervalEnds)
+                foreach (var intervalStart in intervalStarts)
                 {
                     // Finds the single slot start that falls within one interval after the current
                     // time. Slots that start earlier are skipped. If no slot qualifies,
                     // indexAllAvailable stays 0 and all slots are listed.
-                    if (intervalEnd - currentTime < TimeSpan.FromMinutes(CurrentZone.TimePickerInterval) && intervalEnd > currentTime)
+                    if (intervalStart - currentTime < TimeSpan.FromMinutes(CurrentZone.TimePickerInterval) && intervalStart > currentTime)
                     {
-                        indexAllAvailable = intervalEnds.IndexOf(intervalEnd);
+                        indexAllAvailable = intervalStarts.IndexOf(intervalStart);
                     }
                 }
             }
 
-            for (int i = indexAllAvailable; i < intervalEnds.Count; i++)
+            for (int i = indexAllAvailable; i < intervalStarts.Count; i++)
             {
-                var fromTS = intervalEnds[i];
-                var toTS = intervalEnds[i].Add(TimeSpan.FromMinutes(CurrentZone.TimePickerInterval));
+                var fromTS = intervalStarts[i];
+                var toTS = intervalStarts[i].Add(TimeSpan.FromMinutes(CurrentZone.TimePickerInterval));
                 var fromString = new DateTime().Add(fromTS).TimeOfDay.TimeToStringCurrentFormat();
                 var toString = new DateTime().Add(toTS).TimeOfDay.TimeToStringCurrentFormat();
 
@@ -289,7 +289,7 @@ namespace TorriDor.Modules.DigitalOrdering
                     return _asapTime;
 
                 var now = LpDateTime.PartnerNow;
-                int executorTime = CurrentZone.DefaultExecutionTime;
+                int executionTime = CurrentZone.DefaultExecutionTime;
 
                 // If today is not a working day, the check starts from midnight of the next
                 // working day, so the opening-hour tests below run against that day.
@@ -302,35 +302,35 @@ namespace TorriDor.Modules.DigitalOrdering
                         // Because GetEarlyOrCurrentExecutionTime falls back to
                         // DefaultExecutionTime itself, the ?? only matters if an interval's own
                         // ExecutionTime is null.
-                        executorTime = GetEarlyOrCurrentExecutionTime(day.PeakIntervals, now) ?? executorTime;
+                        executionTime = GetEarlyOrCurrentExecutionTime(day.PeakIntervals, now) ?? executionTime;
 
                         var today = new DateTime(now.Year, now.Month, now.Day);
 
                         // If the shop opens later than now plus preparation time plus the 3-minute
-                        // input allowance, the order is ready at opening time plus executorTime.
-                        // For example, with From at 10:00, executorTime 20 and now 08:00, the
+                        // input allowance, the order is ready at opening time plus executionTime.
+                        // For example, with From at 10:00, executionTime 20 and now 08:00, the
                         // result is 10:20 today.
-                        if (day.From(CurrentZone) > now.TimeOfDay + TimeSpan.FromMinutes(executorTime + UserInputDelayTimeMinutes))
+                        if (day.From(CurrentZone) > now.TimeOfDay + TimeSpan.FromMinutes(executionTime + UserInputDelayTimeMinutes))
                         {
-                            _asapTime = today.AddHours(day.From(CurrentZone).Hours).AddMinutes(day.From(CurrentZone).Minutes + executorTime);
+                            _asapTime = today.AddHours(day.From(CurrentZone).Hours).AddMinutes(day.From(CurrentZone).Minutes + executionTime);
                             return _asapTime;
                         }
                         // If closing time comes before now plus preparation plus input delay, the
                         // order moves to the opening time of the next working day.
-                        if (day.To(CurrentZone) < TimeSpan.FromMinutes(executorTime + UserInputDelayTimeMinutes) + now.TimeOfDay)
+                        if (day.To(CurrentZone) < TimeSpan.FromMinutes(executionTime + UserInputDelayTimeMinutes) + now.TimeOfDay)
                         {
                             var date = GetNearestDayFromSelectedDay(today);
                             var nextDay = CurrentZone.WorkingDays.First(arg => arg.Day == date.DayOfWeek);
-                            _asapTime = date.AddHours(nextDay.From(CurrentZone).Hours).AddMinutes(nextDay.From(CurrentZone).Minutes + executorTime);
+                            _asapTime = date.AddHours(nextDay.From(CurrentZone).Hours).AddMinutes(nextDay.From(CurrentZone).Minutes + executionTime);
                             return _asapTime;
                         }
 
                         break;
                     }
 
-                // This is the default path, reached while the shop is open: now plus executorTime
+                // This is the default path, reached while the shop is open: now plus executionTime
                 // plus 3 minutes.
-                _asapTime = now.AddMinutes(executorTime + UserInputDelayTimeMinutes);
+                _asapTime = now.AddMinutes(executionTime + UserInputDelayTimeMinutes);
                 return _asapTime;
             }
         }
@@ -426,12 +426,12 @@ namespace TorriDor.Modules.DigitalOrdering
             var taxedArrayPrices = new List<List<DOCartPosition>>();
             foreach (var item in menuItems)
             {
-                var taxPace = item.Position.Tax == decimal.Zero ? CurrentZone.Tax : item.Position.Tax;
+                var taxRate = item.Position.Tax == decimal.Zero ? CurrentZone.Tax : item.Position.Tax;
                 bool foundTax = false;
                 
                 foreach (var priceArray in taxedArrayPrices)
                 {
-                    if ((priceArray[0].Position.Tax == decimal.Zero ? CurrentZone.Tax : priceArray[0].Position.Tax) == taxPace)
+                    if ((priceArray[0].Position.Tax == decimal.Zero ? CurrentZone.Tax : priceArray[0].Position.Tax) == taxRate)
                     {
                         priceArray.Add(item); 
                         foundTax = true;
@@ -451,14 +451,14 @@ namespace TorriDor.Modules.DigitalOrdering
             foreach (var taxArray in taxedArrayPrices)
             {
                 var partialTax = decimal.Zero;
-                var pace = taxArray[0].Position.Tax == decimal.Zero ? CurrentZone.Tax : taxArray[0].Position.Tax;
+                var rate = taxArray[0].Position.Tax == decimal.Zero ? CurrentZone.Tax : taxArray[0].Position.Tax;
                 decimal sectorSum = decimal.Zero;
                 foreach (var item in taxArray)
                     sectorSum += item.GetTotalPrice();
 
                 if (currentDiscount == null || currentDiscount.Value == decimal.Zero || !currentDiscount.Taxed)
                 {
-                    partialTax = sectorSum * pace / 100; 
+                    partialTax = sectorSum * rate / 100; 
                 }
                 else
                 {
@@ -467,7 +467,7 @@ namespace TorriDor.Modules.DigitalOrdering
                     // discount of 10, is taxed on 30 - 0.3*10 = 27.
                     decimal stakeOnSector = sectorSum / subtotal;
                     decimal discountedSliceSum = sectorSum - (stakeOnSector * currentDiscount.Value);
-                    partialTax += discountedSliceSum * pace / 100;
+                    partialTax += discountedSliceSum * rate / 100;
                 }
 
                 partialTax = Math.Round(partialTax, 2, MidpointRounding.AwayFromZero);
@@ -585,9 +585,7 @@ namespace TorriDor.Modules.DigitalOrdering
 
         public bool SetTime(TimeSpan selectedTime)
         {
-            DateTime date = new DateTime();
-
-            return SetTime(date.Add(selectedTime));
+            return SetTime(new DateTime().Add(selectedTime));
         }
 
          public List<PaymentMethod.Types> GetPaymentMethodsTypes()
@@ -636,7 +634,7 @@ namespace TorriDor.Modules.DigitalOrdering
             var minimalOrderSum = CurrentZone.MinimalOrderSum;
             if (GetMoneySummary() < minimalOrderSum)
             {
-                LpBackend.Instance.Frontend.ShowPopup(I18N.DELIVERY_UNVAILABLE_MINIMAL_ORDER(PaymentModule.FormatAmount(minimalOrderSum)));
+                LpBackend.Instance.Frontend.ShowPopup(I18N.DELIVERY_UNAVAILABLE_MINIMAL_ORDER(PaymentModule.FormatAmount(minimalOrderSum)));
                 return;
             }
 
@@ -701,11 +699,11 @@ namespace TorriDor.Modules.DigitalOrdering
                     }
                     Engine.ScheduleSaveModelImmediately();
 
-                    SubmitFormResponse response = await new SumbitFormTask(Form).SumbitForm();
+                    SubmitFormResponse response = await new SubmitFormTask(Form).SubmitForm();
                     if (response == null)
                     {
                         LpBackend.Instance.Frontend.HideLoadingIndicator();
-                        MessagesConstructor.CreateOkMessage(I18N.SORRY_FUNCTION_UNVAILABLE);
+                        MessagesConstructor.CreateOkMessage(I18N.SORRY_FUNCTION_UNAVAILABLE);
                         return false;
                     }
 

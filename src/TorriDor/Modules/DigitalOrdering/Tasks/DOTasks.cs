@@ -37,7 +37,7 @@ namespace TorriDor.Modules.DigitalOrdering.Tasks
             });
             if (response == null)
             {
-                LpBackend.Instance.Frontend.ShowPopup(I18N.SORRY_FUNCTION_UNVAILABLE);
+                LpBackend.Instance.Frontend.ShowPopup(I18N.SORRY_FUNCTION_UNAVAILABLE);
                 return false;
             }
 
